@@ -636,6 +636,7 @@ public class App_Script : MonoBehaviour
         clear_sheet();
         // The pieces are only deactivated, not destroyed, before the list is emptied.
         list_pieces.Clear();
+        update_capacity_text();
     }
 
     public void button_sheet_rearrange_onClick()
