@@ -123,25 +123,36 @@ public class Engine
             screen.AppendLine(panel_name + ": " + panel.GetComponent<RectTransform>().sizeDelta);
             foreach (GameObject piece in app.list_pieces)
             {
-                // The position relative to the panel adds up the objects the piece is nested in.
-                float x = 0, y = 0;
-                Transform nested = piece.transform;
-                while (nested != null && nested != panel)
-                {
-                    x += nested.localPosition.x;
-                    y += nested.localPosition.y;
-                    nested = nested.parent;
-                }
-                if (nested == null)
+                Vector2? position = position_on(panel, piece);
+                if (position == null)
                 {
                     continue;
                 }
                 Color color = piece.GetComponent<Image>().color;
-                screen.AppendLine("  piece " + piece.transform.GetChild(0).GetComponent<Text>().text + " at " + new Vector2(x, y)
+                screen.AppendLine("  piece " + piece.transform.GetChild(0).GetComponent<Text>().text + " at " + position
                     + " size " + piece.GetComponent<RectTransform>().sizeDelta + " colour (" + color.r + ", " + color.g + ", " + color.b + ") "
                     + (piece.activeSelf ? "shown" : "hidden"));
             }
         }
         return screen.ToString();
+    }
+
+    // The piece's position relative to the panel, adding up the objects it is nested in, or null
+    // when it is not on the panel.
+    public static Vector2? position_on(Transform panel, GameObject piece)
+    {
+        float x = 0, y = 0;
+        Transform nested = piece.transform;
+        while (nested != panel)
+        {
+            if (nested == null)
+            {
+                return null;
+            }
+            x += nested.localPosition.x;
+            y += nested.localPosition.y;
+            nested = nested.parent;
+        }
+        return new Vector2(x, y);
     }
 }
