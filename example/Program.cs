@@ -52,8 +52,8 @@ public class Engine
                 canvas.enabled = pair.Key == "canvas_starting_window";
             }
         }
-        // Controls start where Start's texts and the white piece say they are: a full sheet,
-        // the smallest piece, white, a population of 50.
+        // Controls start where Start's texts and the white piece say they are: the piece
+        // scrollbars at 0 (25x25), the sheet's at 1 (600x420), the colour white, a population of 50.
         foreach (String name in new[] { "scrollbar_canvas_sheet_width", "scrollbar_canvas_sheet_height", "slider_RGB_R", "slider_RGB_G", "slider_RGB_B" })
         {
             ((Slider)wired[name]).value = 1;
