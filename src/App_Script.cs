@@ -503,8 +503,8 @@ public class App_Script : MonoBehaviour
 
         //INITIALIZE THE NEW RECTANGLE OBJECT*********************************
         Rectangle inserted_rect = new Rectangle(0, 0, new_piece.GetComponent<RectTransform>().rect.width, new_piece.GetComponent<RectTransform>().rect.height);
-        // A null result means the piece does not fit. The piece object is still created and
-        // parented to the sheet but is not added to list_pieces.
+        // A null result means the piece does not fit. The piece object is then destroyed and not
+        // added to list_pieces.
         Node new_node = start_node.insert_rect(inserted_rect);
         if (new_node != null)
         {
@@ -512,6 +512,10 @@ public class App_Script : MonoBehaviour
             new_piece.transform.localPosition = new Vector2(node_rect.x, node_rect.y); 
             list_pieces.Add(new_piece);
             Debug.Log("The added piece has its starting point at: ( " + node_rect.x + ", " + node_rect.y + "), its upper-right corner at " + get_upper_right_position(new_piece) + ", its lower-left corner at " + get_lower_left_position(new_piece) + ", and its lower-right corner at " + get_lower_right_position(new_piece));
+        }
+        else
+        {
+            Destroy(new_piece);
         }
 
         //INITIALIZE THE NEW RECTANGLE OBJECT*********************************
@@ -572,11 +576,14 @@ public class App_Script : MonoBehaviour
         float capacity_maded = 0;
         foreach (GameObject go in list_pieces)
         {
-            capacity_maded += go.GetComponent<RectTransform>().rect.width * go.GetComponent<RectTransform>().rect.height;
+            if (go.activeSelf)
+            {
+                capacity_maded += go.GetComponent<RectTransform>().rect.width * go.GetComponent<RectTransform>().rect.height;
+            }
         }
         float remaining_capacity = total_capacity - capacity_maded;
-        // A fraction of 0..1 shown as a percentage. Pieces that are hidden still count, since
-        // every entry in list_pieces is summed.
+        // A fraction of 0..1 shown as a percentage. Only the pieces shown on the sheet count;
+        // hidden ones take no room.
         float percentage_remaining_capacity = remaining_capacity / total_capacity;
 
         text_sheet_remaining_capacity.text = "Capacity: " + remaining_capacity + " / " + total_capacity + "  ( " + string.Format("{0:0.00}", percentage_remaining_capacity * 100) + " % )"; ;
@@ -615,6 +622,8 @@ public class App_Script : MonoBehaviour
                 panel_warning_and_help.SetActive(false);
             }
         }
+        // The pieces shown may have changed, so the capacity is counted again.
+        update_capacity_text();
     }
 
     public void clear_sheet()
@@ -634,7 +643,11 @@ public class App_Script : MonoBehaviour
     public void button_sheet_clear_onClick()
     {
         clear_sheet();
-        // The pieces are only deactivated, not destroyed, before the list is emptied.
+        // The pieces are destroyed before the list is emptied.
+        foreach (GameObject go in list_pieces)
+        {
+            Destroy(go);
+        }
         list_pieces.Clear();
         update_capacity_text();
     }

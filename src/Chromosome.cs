@@ -30,7 +30,7 @@ public class Chromosome
         int n_parts = (gen_length + 1) / 2; // If this is fractional, please round it up
         int n_operators = gen_length - n_parts;
         List<string> my_list_of_available_pieces = new List<string>();
-        Random rnd_obj = new Random();
+        Random rnd_obj = Utilities.shared_random;
         for (int h = 1; h <= n_parts; h++ )
         {
             my_list_of_available_pieces.Add(h.ToString());

@@ -300,7 +300,7 @@ public class Genetic_Process_Script : MonoBehaviour {
     public void calculate_and_set_fitness_old (Chromosome chr, Rectangle_Node tree){
 
         if (chr.gen_list.Count < 2)
-            new System.InvalidOperationException("It is not possible to calculate the fitness of an empty chromosome. Are you forgetting its initialization?");
+            throw new System.InvalidOperationException("It is not possible to calculate the fitness of an empty chromosome. Are you forgetting its initialization?");
 
         // Smaller and squarer boxes score higher: fitness = (min/max) / (2 x area) x 10^6. A 40x40
         // box scores 1/1600 x 1/2 x 10^6 = 312.5.
@@ -471,11 +471,10 @@ public class Genetic_Process_Script : MonoBehaviour {
                 this.calculate_chromosome_phenotype_and_set_phenotype (population_items);
             }
 
+            // Sorting makes index 0 the best for the elitism of the next generation, and in the
+            // end for the label and the drawing.
+            this.my_population.sort_population_by_fitness();
         }
-
-        // Sorting makes index 0 the best for the label, the drawing and the elitism of the next
-        // generation.
-        this.my_population.sort_population_by_fitness();
 
         stopwatch.Stop();
         long time = stopwatch.ElapsedMilliseconds;

@@ -100,7 +100,7 @@ public class Population{
 
 
         // Generate random integers: 0 <= indice_cruce1 <= indice_cruce2 < length-1
-        Random rnd = new Random();
+        Random rnd = Utilities.shared_random;
         // Next excludes its upper bound. With 9 pieces, indice_cruce1 falls in 0..6 and
         // indice_cruce2 in indice_cruce1..7, so the last piece is never in the range. With fewer
         // than two pieces, minValue exceeds maxValue and Next throws.
@@ -289,7 +289,7 @@ public class Population{
         List<String> gene_string = myChr.gen_list;
 
         // Random numbers between 0 and string length
-        Random rnd = new Random();
+        Random rnd = Utilities.shared_random;
         // gene_string is the same list as myChr.gen_list, so the swaps below edit the chromosome
         // in place. When false is returned, nothing has been swapped. Next excludes its upper
         // bound, so both indices are valid positions.
@@ -387,7 +387,7 @@ public class Population{
         // Breeds from fitness values already set on this list. Children come back without fitness,
         // so callers must evaluate the new list before the next call.
         double total_fitness_sum = 0;
-        Random rnd = new Random();
+        Random rnd = Utilities.shared_random;
         Population new_population = new Population(mutation_chance, population_size);
         this.generation++;
 
@@ -408,8 +408,8 @@ public class Population{
         foreach (var chromosome in this.population_list)
             total_fitness_sum += chromosome.fitness;
 
-        // One elite plus children added in pairs keeps the count odd: a population_size of 50 ends
-        // at 51, and one of 51 also ends at 51.
+        // One elite plus children added in pairs; the second child of the last pair is dropped
+        // when there is no room, so a population_size of 50 ends at 50.
         while (new_population.population_list.Count < this.population_size){
 
             // Roulette getting random number between 0 and total_fitness
@@ -456,12 +456,13 @@ public class Population{
             hijo2 = res[1];
 
             new_population.population_list.Add(hijo1);
-            new_population.population_list.Add(hijo2);
+            if (new_population.population_list.Count < this.population_size)
+                new_population.population_list.Add(hijo2);
         }
 
         
-        // Starts at 2, so the elite at index 0 and the first child at index 1 are never mutated.
-        for (int i=2; i<new_population.population_list.Count; i++){
+        // Starts at 1, so only the elite at index 0 is never mutated.
+        for (int i=1; i<new_population.population_list.Count; i++){
             if (rnd.NextDouble() < this.mutation_chance)
                 while(!mutation(new_population.population_list[i])){}
         }

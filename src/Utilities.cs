@@ -6,6 +6,10 @@ using System.Collections.Generic;
 /// </summary>
 public static class Utilities
 {
+    // One generator for every draw: generators made by new Random() in quick succession can share
+    // a clock seed and give the same numbers.
+    public static Random shared_random = new Random();
+
     // The rule of Genetic_Process_Script.is_a_number: integer text is a piece, "H" and "V" are
     // operators.
     public static bool is_a_number(String str)

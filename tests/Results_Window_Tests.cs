@@ -106,13 +106,16 @@ public class Results_Window_Tests
     [Fact]
     public void the_many_generations_button_runs_its_loop_then_shows_time_and_best()
     {
-        double first_best = best().fitness;
+        Chromosome first = best();
 
         engine.run_line("button_compute_50_generations");
 
         Assert.Equal("Generation 1000", text("text_generation_number"));
         Assert.StartsWith("Time: ", text("text_time"));
-        Assert.True(best().fitness >= first_best);
+        Assert.True(best().fitness >= first.fitness);
+        // Each generation keeps its own best as the next one's elite, so the starting best gives
+        // way once a child beats it.
+        Assert.DoesNotContain(first, genetic.my_population.population_list);
         assert_best_is_shown_and_drawn();
     }
 

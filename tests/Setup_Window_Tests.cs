@@ -106,9 +106,13 @@ public class Setup_Window_Tests
         engine.run_line("button_sheet_clear");
         engine.run_line("inputField_sheet_width 320");
         engine.run_line("inputField_sheet_height 200");
-        add_pieces(3, 125, 125);
+        add_pieces(2, 125, 125);
+        Transform sheet = ((GameObject)engine.wired["panel_sheet"]).transform;
+        int on_sheet = sheet.childCount;
+        engine.run_line("button_add_piece");
 
         Assert.Equal(2, engine.app.list_pieces.Count);
+        Assert.Equal(on_sheet, sheet.childCount);
         Assert.Equal(new Vector3(125, 0, 0), piece(1).transform.localPosition);
     }
 
@@ -124,7 +128,7 @@ public class Setup_Window_Tests
         engine.run_line("scrollbar_canvas_sheet_height 0");
 
         Assert.Equal(new Vector2(320, 200), size("panel_sheet"));
-        Assert.StartsWith("Capacity: 1500", text("text_sheet_remaining_capacity"));
+        Assert.StartsWith("Capacity: 32750.", text("text_sheet_remaining_capacity"));
         Assert.Equal(new[] { true, true, false, false }, engine.app.list_pieces.ConvertAll(go => go.activeSelf));
         Assert.True(((GameObject)engine.wired["panel_warning_and_help"]).activeSelf);
     }

@@ -14,6 +14,16 @@ namespace UnityEngine
         {
             return original.copy();
         }
+
+        // Takes the object out of the scene and off its parent at once; the engine would at the
+        // end of the frame.
+        public static void Destroy(Object obj)
+        {
+            GameObject destroyed = (GameObject)obj;
+            destroyed.SetActive(false);
+            destroyed.transform.parent?.children.Remove(destroyed.transform);
+            GameObject.scene.Remove(destroyed);
+        }
     }
 
     public class GameObject : Object
@@ -127,6 +137,8 @@ namespace UnityEngine
         public Vector3 localPosition;
 
         public Transform parent { get; private set; }
+
+        public int childCount { get { return children.Count; } }
 
         public void SetParent(Transform new_parent)
         {
