@@ -266,7 +266,6 @@ public class App_Script : MonoBehaviour
         scrollbar_canvas_sheet_height.GetComponent<RectTransform>().sizeDelta = new Vector2(10, 240);
         panel_canvas_sheet.GetComponent<RectTransform>().sizeDelta = new Vector2(MAX_SHEET_WIDTH + 15, MAX_SHEET_HEIGHT + 15);
         panel_sheet.GetComponent<RectTransform>().sizeDelta = new Vector2(MAX_SHEET_WIDTH, MAX_SHEET_HEIGHT);
-        panel_sheet.GetComponent<RectTransform>().sizeDelta = new Vector2(MAX_SHEET_WIDTH, MAX_SHEET_HEIGHT);
         // Root of the packing tree covers the whole sheet panel at its starting size.
         start_node.rect = new Rectangle(0, 0, panel_sheet.GetComponent<RectTransform>().rect.width, panel_sheet.GetComponent<RectTransform>().rect.height);
 
@@ -299,10 +298,10 @@ public class App_Script : MonoBehaviour
     public void scrollbar_piece_height_onValueChanged()
     {
         //Ahora hemos de calcular el nuevo valor...
-        float crazyness = 0.2f;
+        float min_to_max_ratio = MIN_PIECE_HEIGHT / MAX_PIECE_HEIGHT;
         // Maps scrollbar 0..1 onto 25..125. The 0.2 floor is MIN/MAX (25/125), so value 0 gives 25
         // and value 1 gives 125; the input-field handlers invert this with (v-25)/100.
-        float value_in_pixels = ( ( (scrollbar_piece_height.value) * (1 - crazyness) + crazyness) *  MAX_PIECE_HEIGHT);
+        float value_in_pixels = ( ( (scrollbar_piece_height.value) * (1 - min_to_max_ratio) + min_to_max_ratio) *  MAX_PIECE_HEIGHT);
 
         inputField_piece_height.text = value_in_pixels.ToString();
         RectTransform rectTransform = panel_piece.GetComponent<RectTransform>();
@@ -313,8 +312,8 @@ public class App_Script : MonoBehaviour
 
     public void scrollbar_piece_width_onValueChanged()
     {
-        float crazyness = 0.2f;
-        float value_in_pixels = (((scrollbar_piece_width.value) * (1 - (crazyness)) + crazyness) * MAX_PIECE_WIDTH);
+        float min_to_max_ratio = MIN_PIECE_WIDTH / MAX_PIECE_WIDTH;
+        float value_in_pixels = (((scrollbar_piece_width.value) * (1 - (min_to_max_ratio)) + min_to_max_ratio) * MAX_PIECE_WIDTH);
 
         inputField_piece_width.text = value_in_pixels.ToString();
         RectTransform rectTransform = panel_piece.GetComponent<RectTransform>();
@@ -343,9 +342,8 @@ public class App_Script : MonoBehaviour
                 inputField_piece_height.text = MAX_PIECE_HEIGHT.ToString();
             }
 
-            // Inverse of the scrollbar mapping: 25 -> 0, 125 -> 1. The divisor 100 equals
-            // MAX_PIECE_HEIGHT - MIN_PIECE_HEIGHT.
-            scrollbar_piece_height.value = (input_value_inpixels - MIN_PIECE_HEIGHT) / 100;
+            // Inverse of the scrollbar mapping: 25 -> 0, 125 -> 1.
+            scrollbar_piece_height.value = (input_value_inpixels - MIN_PIECE_HEIGHT) / (MAX_PIECE_HEIGHT - MIN_PIECE_HEIGHT);
             RectTransform rectTransform = panel_piece.GetComponent<RectTransform>();
             rectTransform.sizeDelta = new Vector2(rectTransform.rect.width, input_value_inpixels);
         }
@@ -371,8 +369,8 @@ public class App_Script : MonoBehaviour
                 inputField_piece_width.text = MAX_PIECE_WIDTH.ToString();
             }
 
-            // Same inverse as for height; 100 is MAX_PIECE_WIDTH - MIN_PIECE_WIDTH.
-            scrollbar_piece_width.value = (input_value_in_pixels - MIN_PIECE_WIDTH) / 100;
+            // Same inverse as for height.
+            scrollbar_piece_width.value = (input_value_in_pixels - MIN_PIECE_WIDTH) / (MAX_PIECE_WIDTH - MIN_PIECE_WIDTH);
             RectTransform rectTransform = panel_piece.GetComponent<RectTransform>();
             rectTransform.sizeDelta = new Vector2(input_value_in_pixels, rectTransform.rect.height);
         }
@@ -443,9 +441,9 @@ public class App_Script : MonoBehaviour
         RectTransform rectTransform = panel_sheet.GetComponent<RectTransform>();
 
         // Ratio 200/420 makes scrollbar 0 map to MIN_SHEET_HEIGHT and 1 to MAX_SHEET_HEIGHT.
-        float crazyness = MIN_SHEET_HEIGHT / MAX_SHEET_HEIGHT;
+        float min_to_max_ratio = MIN_SHEET_HEIGHT / MAX_SHEET_HEIGHT;
 
-        float value_in_pixels = ( ( (scrollbar_canvas_sheet_height.value) * (1 - crazyness) + crazyness) * MAX_SHEET_HEIGHT);
+        float value_in_pixels = ( ( (scrollbar_canvas_sheet_height.value) * (1 - min_to_max_ratio) + min_to_max_ratio) * MAX_SHEET_HEIGHT);
 
         inputField_sheet_height.text = value_in_pixels.ToString();
         rectTransform.sizeDelta = new Vector2(rectTransform.rect.width, value_in_pixels);
@@ -469,9 +467,9 @@ public class App_Script : MonoBehaviour
         RectTransform rectTransform = panel_sheet.GetComponent<RectTransform>();
 
         // Ratio 320/600 makes scrollbar 0 map to 320 and 1 to 600.
-        float crazyness = MIN_SHEET_WIDTH / MAX_SHEET_WIDTH;
+        float min_to_max_ratio = MIN_SHEET_WIDTH / MAX_SHEET_WIDTH;
 
-        float value_in_pixels = (((scrollbar_canvas_sheet_width.value) * (1 - crazyness) + crazyness) * MAX_SHEET_WIDTH);
+        float value_in_pixels = (((scrollbar_canvas_sheet_width.value) * (1 - min_to_max_ratio) + min_to_max_ratio) * MAX_SHEET_WIDTH);
 
         inputField_sheet_width.text = value_in_pixels.ToString();
         rectTransform.sizeDelta = new Vector2(value_in_pixels, rectTransform.rect.height);
@@ -573,20 +571,20 @@ public class App_Script : MonoBehaviour
     public void update_capacity_text()
     {
         float total_capacity = current_sheet_width * current_sheet_height;
-        float capacity_maded = 0;
+        float used_capacity = 0;
         foreach (GameObject go in list_pieces)
         {
             if (go.activeSelf)
             {
-                capacity_maded += go.GetComponent<RectTransform>().rect.width * go.GetComponent<RectTransform>().rect.height;
+                used_capacity += go.GetComponent<RectTransform>().rect.width * go.GetComponent<RectTransform>().rect.height;
             }
         }
-        float remaining_capacity = total_capacity - capacity_maded;
+        float remaining_capacity = total_capacity - used_capacity;
         // A fraction of 0..1 shown as a percentage. Only the pieces shown on the sheet count;
         // hidden ones take no room.
         float percentage_remaining_capacity = remaining_capacity / total_capacity;
 
-        text_sheet_remaining_capacity.text = "Capacity: " + remaining_capacity + " / " + total_capacity + "  ( " + string.Format("{0:0.00}", percentage_remaining_capacity * 100) + " % )"; ;
+        text_sheet_remaining_capacity.text = "Capacity: " + remaining_capacity + " / " + total_capacity + "  ( " + string.Format("{0:0.00}", percentage_remaining_capacity * 100) + " % )";
     }
 
     public void rearrange()
