@@ -169,7 +169,7 @@ public class Genetic_Process_Script : MonoBehaviour {
     public static bool is_a_number (String str, out int n){
         // On failure n is 0. "H" and "V" fail and count as operators, while any integer text,
         // negatives included, counts as a piece.
-        return Int32.TryParse(str, out n) ? true : false;
+        return Int32.TryParse(str, out n);
     }
 
     /// <summary>
@@ -268,12 +268,12 @@ public class Genetic_Process_Script : MonoBehaviour {
 
         // Sums the area of every piece, so the ratio below measures material use only if the
         // chromosome holds each piece exactly once.
-        double total_piezes_area = 0;
+        double total_pieces_area = 0;
         double width, height;
         foreach (var x in list_pieces){
             width = x.GetComponent<RectTransform>().rect.width;
             height = x.GetComponent<RectTransform>().rect.height;
-            total_piezes_area = total_piezes_area + (width * height);
+            total_pieces_area = total_pieces_area + (width * height);
         }
 
         // Obtaining combined width and height
@@ -287,7 +287,7 @@ public class Genetic_Process_Script : MonoBehaviour {
 
 
         // Calculate fitness, get area, adapt them with factors and assign the result
-        double material_area_ratio = total_piezes_area / bounding_area;
+        double material_area_ratio = total_pieces_area / bounding_area;
 
         // The closer to 1 is the heuristic, the better is the solution
         double width_height_ratio = Math.Min(total_width, total_height) / Math.Max(total_width, total_height);
@@ -449,7 +449,7 @@ public class Genetic_Process_Script : MonoBehaviour {
 
         // Measure usability
         calculate_and_set_fitness(my_chromosome, fatherRoot, this.list_pieces);
-        my_chromosome.fitness = my_chromosome.fitness * (float) Math.Pow(10, 6);
+        my_chromosome.fitness = my_chromosome.fitness * Math.Pow(10, 6);
 
         draw_pieces(fatherRoot, panel_sheet_process_window);
     }
